@@ -41,7 +41,7 @@ namespace Chip_MBI5051B_ND_Pro.SupportFreqency2_1
         /// <summary>
         /// 单个接收卡引用
         /// </summary>
-        private ReceiverCard _receiverCard;
+        private ReceiverCard _receiverCard = CommonConstValue.Instance.ReceiverCardInstance;
         /// <summary>
         /// 获取创建本IC用的接收卡应用版本
         /// </summary>
