@@ -433,8 +433,8 @@ namespace Chip_MBI5051B_ND_Pro.SupportFreqency2_1
         {
             // The value scales with the GCLKs emitted per Vs period. Example: with 1024 GCLKs, 32
             // scans, 64 refreshes, a GCLK unit of 10, and 16.667 ms, 1024*32*64*8*10 / 16.667e6 ≈
-            // 10.07. The integer product can overflow int if the inputs grow.
-            float value = (float)(_gclkNumPerScan * _scanCount * _refNumPerVs * 8 * _gclkUnitCycle / (_vsPeriod * Math.Pow(10, 6)));
+            // 10.07. The product is taken in double, so large inputs cannot overflow it.
+            float value = (float)((double)_gclkNumPerScan * _scanCount * _refNumPerVs * 8 * _gclkUnitCycle / (_vsPeriod * Math.Pow(10, 6)));
             return value;
         }
 
@@ -560,9 +560,9 @@ namespace Chip_MBI5051B_ND_Pro.SupportFreqency2_1
                     // Example: at 60 Hz, _vsPeriod is about 16.667 ms. With BlankOptPreSet 0,
                     // vs_time_need = 125 * (16.667 - 0.1) * 1000 ≈ 2,070,833. This is divided
                     // across refreshes and scans, then the blank units are subtracted. The result
-                    // can go negative, and the caller's (ushort) cast then wraps it.
+                    // can go negative; a negative count becomes 0.
                     double total_gclk_unit_count_normal = (((vs_time_need - vs_od_gclk_time) / _refNumPerVs - vs_time_rel) / _scanCount / _gclkUnitCycle) - _blankUnitNumPerScan;
-                    return (int)(Math.Floor(total_gclk_unit_count_normal));
+                    return Math.Max(0, (int)(Math.Floor(total_gclk_unit_count_normal)));
                 }
                 else
                 {
@@ -621,9 +621,8 @@ namespace Chip_MBI5051B_ND_Pro.SupportFreqency2_1
             SetPreNumer(_receiverCard, inputVsFrq);
             // The order below matters: GetRefNumPerVs must run before GetTotalGclkUnitNumPerScan,
             // which divides by _refNumPerVs; before that call, _refNumPerVs still holds the value
-            // that SetPreNumer copied from CapabilityParam.RefNumPerVs. The (ushort) cast keeps
-            // only the low 16 bits, so a negative or oversized unit count wraps instead of
-            // failing.
+            // that SetPreNumer copied from CapabilityParam.RefNumPerVs. The (ushort) casts keep
+            // only the low 16 bits, so an out-of-range unit count wraps instead of failing.
             _receiverCard.ConstData.CapabilityParam.TotalUnitCount = (uint)(ushort)GetTotalUnitNumPerSubfield();
             _receiverCard.ConstData.CapabilityParam.GclkCountPerScan = (uint)GetGclkUnitNumPerScan(_receiverCard);
             _receiverCard.ConstData.CapabilityParam.RefNumPerVs = (uint)GetRefNumPerVs(_receiverCard);
