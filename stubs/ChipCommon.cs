@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using ChipCommon.Model;
-using Common.Public.Enums;
 using Nova.DMLayer.Object.ChipCommonData;
 using Nova.DMLayer.Object.RegValue;
 using Nova.DMLayer.Object.ScanBoard;
