@@ -1,3 +1,4 @@
+using ChipCommon.Helper;
 using System.Collections.Generic;
 using System.Linq;
 using ChipCommon.ConstValues;
@@ -58,18 +59,18 @@ namespace Chip_MBI5051B_ND_Pro.Tests
 
             // 模式 6：倍频位 1、计数位 0、时钟沿位 1
             panel.GclkMutiplierMode = 6;
-            Assert.Equal(6u, TestHost.Bits(groups[0].VRed, 12, 9));
-            Assert.Equal(6u, TestHost.Bits(registers[0].V, 12, 9));
-            Assert.Equal(2u, TestHost.Bits(groups[0].Blue, 7, 6));
-            Assert.Equal(2u, TestHost.Bits(registers[0].G, 7, 6));
-            Assert.Equal(1u, TestHost.Bits(groups[1].Green, 10, 10));
+            Assert.Equal(6u, UIntOperation.GetBitsValue(groups[0].VRed, 12, 9));
+            Assert.Equal(6u, UIntOperation.GetBitsValue(registers[0].V, 12, 9));
+            Assert.Equal(2u, UIntOperation.GetBitsValue(groups[0].Blue, 7, 6));
+            Assert.Equal(2u, UIntOperation.GetBitsValue(registers[0].G, 7, 6));
+            Assert.Equal(1u, UIntOperation.GetBitsValue(groups[1].Green, 10, 10));
             Assert.Equal(257u, cap.GclkCountPerScan);
             Assert.Equal(14, panel.GrayDepth);
             Assert.Equal(3840, panel.RefreshRate);
 
             panel.PartNumPerRef = 2;
-            Assert.Equal(2u, TestHost.Bits(groups[0].VRed, 15, 13));
-            Assert.Equal(2u, TestHost.Bits(registers[0].V, 15, 13));
+            Assert.Equal(2u, UIntOperation.GetBitsValue(groups[0].VRed, 15, 13));
+            Assert.Equal(2u, UIntOperation.GetBitsValue(registers[0].V, 15, 13));
             Assert.Equal(7680, panel.RefreshRate);
         }
 
@@ -92,7 +93,7 @@ namespace Chip_MBI5051B_ND_Pro.Tests
             panel.SaveUIParamToReceiverCard();
             Assert.Equal(40u, cap.GclkUnitCycle);
             Assert.Equal((uint)panel.GclkPhase, cap.GclkPhase);
-            Assert.Equal(5u, TestHost.Bits(card.ConstData.ChipRegisterGroups[0].VRed, 12, 9));
+            Assert.Equal(5u, UIntOperation.GetBitsValue(card.ConstData.ChipRegisterGroups[0].VRed, 12, 9));
         }
 
         [Fact]
@@ -153,8 +154,8 @@ namespace Chip_MBI5051B_ND_Pro.Tests
             chip.CardParam[0].SetScanCountToRegister(registers);
             chip.CardParam[0].SetScanCountToRegister(new List<Register>());
 
-            Assert.Equal(7u, TestHost.Bits(registers[0].G, 10, 8));
-            Assert.Equal(7u, TestHost.Bits(card.ConstData.ChipRegisterGroups[0].Blue, 10, 8));
+            Assert.Equal(7u, UIntOperation.GetBitsValue(registers[0].G, 10, 8));
+            Assert.Equal(7u, UIntOperation.GetBitsValue(card.ConstData.ChipRegisterGroups[0].Blue, 10, 8));
         }
     }
 }

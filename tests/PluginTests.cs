@@ -1,3 +1,4 @@
+using ChipCommon.Helper;
 using System.Dynamic;
 using System.Linq;
 using ChipCommon.Enums;
@@ -42,7 +43,7 @@ namespace Chip_MBI5051B_ND_Pro.Tests
             Assert.Equal(shift, cap.ShiftUnitCount);
             Assert.Equal(10u, cap.GclkUnitCycle);
             Assert.Equal(5u, cap.GclkHigh);
-            Assert.Equal(1u, TestHost.Bits(card.ConstData.ChipRegisterGroups[0].VRed, 12, 9));
+            Assert.Equal(1u, UIntOperation.GetBitsValue(card.ConstData.ChipRegisterGroups[0].VRed, 12, 9));
             // MUX 译码 = 扫描数 - 1；FE、计数与防摩尔纹位清零
             Assert.Equal(0x700u, card.ConstData.ChipRegisterGroups[0].Red);
             Assert.Equal(0u, card.ConstData.ChipRegisterGroups[1].Red);
@@ -60,7 +61,7 @@ namespace Chip_MBI5051B_ND_Pro.Tests
             Assert.Equal(1208u, cap.TotalGclkUintCountPerScan);
 
             Assert.True(chip.UpdateScanBoardParamAfterScanSetting(new AutoSetStepParam()));
-            Assert.Equal(8u, TestHost.Bits(groups[0].VRed, 12, 9));
+            Assert.Equal(8u, UIntOperation.GetBitsValue(groups[0].VRed, 12, 9));
             Assert.Equal(20u, cap.GclkUnitCycle);
             Assert.Equal(10u, cap.GclkHigh);
             Assert.Equal(0x7C0u, groups[0].Red);

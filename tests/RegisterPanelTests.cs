@@ -1,3 +1,4 @@
+using ChipCommon.Helper;
 using System.Linq;
 using ChipCommon.Interfaces;
 using ChipCommon.Model;
@@ -43,13 +44,13 @@ namespace Chip_MBI5051B_ND_Pro.Tests
             vm.BGrayscaleUniformitySettingEn = false;
 
             var groups = card.ConstData.ChipRegisterGroups;
-            Assert.Equal(33u, TestHost.Bits(registers[0].R, 5, 0));
-            Assert.Equal(33u, TestHost.Bits(groups[0].Red, 5, 0));
-            Assert.Equal(21u, TestHost.Bits(registers[0].G, 5, 0));
-            Assert.Equal(0u, TestHost.Bits(registers[1].R | registers[1].G | registers[1].B | groups[1].Green, 11, 11));
-            Assert.Equal(3u, TestHost.Bits(registers[1].G, 3, 1));
-            Assert.Equal(1u, TestHost.Bits(registers[2].B, 10, 10));
-            Assert.Equal(1u, TestHost.Bits(groups[2].Blue, 10, 10));
+            Assert.Equal(33u, UIntOperation.GetBitsValue(registers[0].R, 5, 0));
+            Assert.Equal(33u, UIntOperation.GetBitsValue(groups[0].Red, 5, 0));
+            Assert.Equal(21u, UIntOperation.GetBitsValue(registers[0].G, 5, 0));
+            Assert.Equal(0u, UIntOperation.GetBitsValue(registers[1].R | registers[1].G | registers[1].B | groups[1].Green, 11, 11));
+            Assert.Equal(3u, UIntOperation.GetBitsValue(registers[1].G, 3, 1));
+            Assert.Equal(1u, UIntOperation.GetBitsValue(registers[2].B, 10, 10));
+            Assert.Equal(1u, UIntOperation.GetBitsValue(groups[2].Blue, 10, 10));
         }
 
         [Fact]
@@ -164,7 +165,7 @@ namespace Chip_MBI5051B_ND_Pro.Tests
             Assert.Equal(new byte[] { 0x40, 0x01 }, sent.DataThree.Skip(62).Take(2));
             Assert.Equal(10, sent.DataThree[93]);
             Assert.Equal(new byte[] { 0x03, 0x07, 0x22 }, new[] { sent.DataThree[123], sent.DataThree[140], sent.DataThree[230] });
-            Assert.Equal(new uint[] { 1, 1, 1 }, new[] { registers[1].R, registers[1].G, registers[1].B }.Select(x => TestHost.Bits(x, 15, 15)));
+            Assert.Equal(new uint[] { 1, 1, 1 }, new[] { registers[1].R, registers[1].G, registers[1].B }.Select(x => UIntOperation.GetBitsValue(x, 15, 15)));
         }
 
         [Fact]
@@ -197,8 +198,8 @@ namespace Chip_MBI5051B_ND_Pro.Tests
 
             Assert.Equal(defaults.ConstData.ChipRegisterGroups.Select(x => (x.Red, x.Green, x.Blue, x.VRed)), registers.Select(x => (x.R, x.G, x.B, x.V)));
             Assert.Equal(0x2C, vm.GCurrentGain);
-            Assert.Equal(3u, TestHost.Bits(groups[0].Blue, 7, 6));
-            Assert.Equal(1u, TestHost.Bits(groups[1].Green, 10, 10));
+            Assert.Equal(3u, UIntOperation.GetBitsValue(groups[0].Blue, 7, 6));
+            Assert.Equal(1u, UIntOperation.GetBitsValue(groups[1].Green, 10, 10));
         }
 
         [Fact]
@@ -216,7 +217,7 @@ namespace Chip_MBI5051B_ND_Pro.Tests
             }
 
             vm.REliminateAfterLow = vm.REliminateAfterLowCollection.First(x => (byte)x.Value == 14);
-            Assert.Equal(1u, TestHost.Bits(registers[0].R, 15, 15));
+            Assert.Equal(1u, UIntOperation.GetBitsValue(registers[0].R, 15, 15));
             Assert.Equal(0x2010u, registers[1].R & 0x3010);
             Assert.Equal(0u, registers[1].G & 0x3010);
         }

@@ -74,10 +74,5 @@ namespace Chip_MBI5051B_ND_Pro.Tests
             vm.SetAllRegisterToNormalMode(registers);
             return vm;
         }
-
-        public static uint Bits(uint value, int high, int low)
-        {
-            return (value >> low) & (uint)((1 << (high - low + 1)) - 1);
-        }
     }
 }
