@@ -33,8 +33,8 @@ namespace Chip_MBI5051B_ND_Pro.Tests
         [Theory]
         [InlineData(1, 0, 1, 32)]
         [InlineData(1, 1, 1, 64)]
-        [InlineData(0, 1, 4, 512)]
-        [InlineData(0, 0, 0, 64)]
+        [InlineData(0, 1, 4, 256)]
+        [InlineData(0, 0, 0, 128)]
         public void RefreshesPerVs_FollowFeAndAntiMoireBitsTimesParts(int fe, int antiMoire, int parts, int refNum)
         {
             var card = TestHost.NewCard();
@@ -50,8 +50,8 @@ namespace Chip_MBI5051B_ND_Pro.Tests
         }
 
         [Theory]
-        [InlineData(0, 16, 0xFFFC)]
-        [InlineData(1, 14, 0xFFFF)]
+        [InlineData(0, 16, 0xFFFF)]
+        [InlineData(1, 14, 0xFFFC)]
         public void GreyDepthAndMaxGamma_FollowFeBit(int fe, int grayDepth, int maxGamma)
         {
             var card = TestHost.NewCard();
@@ -79,8 +79,8 @@ namespace Chip_MBI5051B_ND_Pro.Tests
 
             var cap = card.ConstData.CapabilityParam;
             Assert.Equal(0u, cap.TotalGclkUintCountPerScan);
-            Assert.InRange(cap.BrightEfficiency, 128.8f, 128.9f);
-            Assert.InRange(panel.BrightEfficiency, 12880m, 12890m);
+            Assert.InRange(cap.BrightEfficiency, 64.42f, 64.43f);
+            Assert.InRange(panel.BrightEfficiency, 6442m, 6443m);
             Assert.True(clock.IsError);
         }
     }

@@ -28,11 +28,11 @@ namespace Chip_MBI5051B_ND_Pro.Tests
             Assert.Equal(4, panel.GclkClock_ItemSourse.Last().Key);
             Assert.Equal(Enumerable.Range(0, 10), panel.GclkPhase_ItemSourse);
             Assert.Equal(Enumerable.Range(1, 8), panel.GclkMutiplierMode_ItemSourse);
-            Assert.Equal(Enumerable.Range(1, 4), panel.PartNumPerRef_ItemSourse);
+            Assert.Equal(new[] { 1, 2, 4 }, panel.PartNumPerRef_ItemSourse);
             Assert.Equal("12.50 MHz", panel.GclkClock.DispalyName);
             Assert.Equal(50, panel.GclkDuty);
             Assert.Equal(1, panel.GclkMutiplierMode);
-            Assert.Equal(3840, panel.RefreshRate);
+            Assert.Equal(7680, panel.RefreshRate);
         }
 
         [Fact]

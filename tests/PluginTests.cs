@@ -57,8 +57,8 @@ namespace Chip_MBI5051B_ND_Pro.Tests
             var cap = card.ConstData.CapabilityParam;
             var groups = card.ConstData.ChipRegisterGroups;
             chip.FilledModuleInfoToScanBoardProperty();
-            Assert.Equal(12181u, cap.TotalUnitCount);
-            Assert.Equal(1208u, cap.TotalGclkUintCountPerScan);
+            Assert.Equal(12174u, cap.TotalUnitCount);
+            Assert.Equal(599u, cap.TotalGclkUintCountPerScan);
 
             Assert.True(chip.UpdateScanBoardParamAfterScanSetting(new AutoSetStepParam()));
             Assert.Equal(8u, UIntOperation.GetBitsValue(groups[0].VRed, 12, 9));
@@ -66,18 +66,18 @@ namespace Chip_MBI5051B_ND_Pro.Tests
             Assert.Equal(10u, cap.GclkHigh);
             Assert.Equal(0x7C0u, groups[0].Red);
             Assert.Equal(0x400u, groups[1].Red);
-            Assert.Equal(4043u, cap.TotalUnitCount);
+            Assert.Equal(4036u, cap.TotalUnitCount);
             Assert.Equal(129u, cap.GclkCountPerScan);
-            Assert.Equal(192u, cap.TotalGclkUintCountPerScan);
+            Assert.Equal(91u, cap.TotalGclkUintCountPerScan);
 
             chip.UpdateScanParamBeforeReturnScanSetting(card);
             Assert.Equal(10u, cap.GclkUnitCycle);
             Assert.Equal(5u, cap.GclkHigh);
-            Assert.Equal(12181u, cap.TotalUnitCount);
+            Assert.Equal(12174u, cap.TotalUnitCount);
 
             Assert.True(chip.UpdateScanBoardParamAfterDistributionFinish(new AutoSetStepParam()));
             Assert.Equal(20u, cap.GclkUnitCycle);
-            Assert.Equal(4043u, cap.TotalUnitCount);
+            Assert.Equal(4036u, cap.TotalUnitCount);
         }
 
         [Fact]
@@ -89,13 +89,13 @@ namespace Chip_MBI5051B_ND_Pro.Tests
 
             Assert.Equal(true, chip.UpdateCapability<bool>(card, 60f));
             var cap = card.ConstData.CapabilityParam;
-            Assert.Equal(4043u, cap.TotalUnitCount);
+            Assert.Equal(4036u, cap.TotalUnitCount);
             Assert.Equal(1025u, cap.GclkCountPerScan);
-            Assert.Equal(64u, cap.RefNumPerVs);
-            Assert.Equal(394u, cap.TotalGclkUintCountPerScan);
-            Assert.InRange(cap.BrightEfficiency, 2.51f, 2.52f);
+            Assert.Equal(128u, cap.RefNumPerVs);
+            Assert.Equal(192u, cap.TotalGclkUintCountPerScan);
+            Assert.InRange(cap.BrightEfficiency, 5.03f, 5.04f);
             Assert.Equal(16u, cap.GrayDepth);
-            Assert.Equal(0xFFFCu, cap.MaxGamma);
+            Assert.Equal(0xFFFFu, cap.MaxGamma);
 
             Assert.Equal(false, chip.UpdateCapability<bool>(card));
         }
@@ -133,12 +133,12 @@ namespace Chip_MBI5051B_ND_Pro.Tests
             chip.IReplacecbbAddress(data);
             chip.IReplacecbbAddress(shortData);
 
-            // 320、1208、40/4、1025，均为小端
+            // 320、599、40/4、1025，均为小端
             Assert.Equal(new byte[] { 0x40, 0x01 }, data.Skip(0x3e).Take(2));
             Assert.Equal(new byte[] { 0x40, 0x01 }, data.Skip(0x4c).Take(2));
-            Assert.Equal(new byte[] { 0xB8, 0x04, 0x0A, 0x00, 0xB8, 0x04 }, data.Skip(0x5b).Take(6));
+            Assert.Equal(new byte[] { 0x57, 0x02, 0x0A, 0x00, 0x57, 0x02 }, data.Skip(0x5b).Take(6));
             Assert.Equal(new byte[] { 0x0A, 0x00 }, data.Skip(0x69).Take(2));
-            Assert.Equal(new byte[] { 0xB8, 0x04 }, data.Skip(0x6f).Take(2));
+            Assert.Equal(new byte[] { 0x57, 0x02 }, data.Skip(0x6f).Take(2));
             Assert.Equal(new byte[] { 0x01, 0x04 }, data.Skip(0x75).Take(2));
             Assert.Equal(0x03, data[0x7b]);
             Assert.Equal(0x07, data[0x8c]);
@@ -178,7 +178,7 @@ namespace Chip_MBI5051B_ND_Pro.Tests
             var chip = TestHost.NewChipWithFrequency(card, 60);
             Assert.Equal(0, chip.SelectIndex);
             Assert.Equal(new[] { 1, 2, 3 }, chip.Register[0].Registers.Select(x => x.Index));
-            Assert.Equal(3840, chip.CardParam[0].RefreshRate);
+            Assert.Equal(7680, chip.CardParam[0].RefreshRate);
 
             // 新增前，选中频点的寄存器先写回接收卡
             chip.Register[0].Registers[0].G = 0x1234;
@@ -186,13 +186,13 @@ namespace Chip_MBI5051B_ND_Pro.Tests
             Assert.Equal(0x1234u, card.ConstData.ChipRegisterGroups[0].Green);
             Assert.Equal(0x1234u, chip.Register[1].Registers[0].G);
             Assert.Equal(1, chip.SelectIndex);
-            Assert.Equal(7680, chip.CardParam[1].RefreshRate);
+            Assert.Equal(15360, chip.CardParam[1].RefreshRate);
 
             var first = chip.FrequencyDefaults[0];
             first.FixedValue = 30;
             chip.EditItem(first);
             chip.EditItem(new AddFrequencyModel { FixedValue = 240 });
-            Assert.Equal(1920, chip.CardParam[0].RefreshRate);
+            Assert.Equal(3840, chip.CardParam[0].RefreshRate);
 
             chip.RemoveItem(-1);
             chip.RemoveItem(0);
@@ -204,7 +204,7 @@ namespace Chip_MBI5051B_ND_Pro.Tests
             chip.CardParam[0].GclkMutiplierMode = 3;
             chip.CopyItem(new AddFrequencyModel { FixedValue = 60 });
             Assert.Equal(3, chip.CardParam[1].GclkMutiplierMode);
-            Assert.Equal(3840, chip.CardParam[1].RefreshRate);
+            Assert.Equal(7680, chip.CardParam[1].RefreshRate);
             Assert.NotSame(chip.Register[0].Registers[0], chip.Register[1].Registers[0]);
             Assert.Equal(chip.Register[0].Registers.Select(x => x.V), chip.Register[1].Registers.Select(x => x.V));
 

@@ -519,10 +519,10 @@ namespace Chip_MBI5051B_ND_Pro.SupportFreqency2_1
             uint emiOpt = UIntOperation.GetBitsValue(_receiverCard.ConstData.ChipRegisterGroups[1].Red, 10, 10); // 防摩尔纹增强模式
 
             int maxRef = 0;
-            // The maximum refreshes per Vs depend on the FE bit and the anti-moire bit. Only the
-            // two mixed combinations give 128 or 32; both off or both on gives 64. The result is
+            // The maximum refreshes per Vs depend on the FE bit and the anti-moire bit: both off
+            // (standard) gives 128, FE alone gives 32, and anti-moire on gives 64. The result is
             // then multiplied by the parts-per-refresh value.
-            if (feDecode == 0 && emiOpt == 1)
+            if (feDecode == 0 && emiOpt == 0)
             {
                 maxRef = 128; // 标准128行
             }
@@ -589,10 +589,9 @@ namespace Chip_MBI5051B_ND_Pro.SupportFreqency2_1
         public int GetTotalUnitNumPerSubfield()
         {
             float vsTime = 125 * (_vsPeriod - FieldWaitTimeMs) * 1000; // us     
-            // This is integer division: (10 + (24 + shift) * 3) / _dclkUnitCycle is truncated
-            // before it is stored as float. For example, with shift 320 and a DCLK cycle of 4: (10
-            // + 1032) / 4 = 260.
-            float vsTimeFront = (10 + (22 + _shiftNumPerSubField + 2) * 3) / _dclkUnitCycle;                 // SHIFT_CODE_SUM + RF_CNT_SUM + RF_CNT_TMP_SUM 
+            // The front overhead is counted in DCLK units and multiplied into clock counts, like
+            // vsTimeRear. For example, with shift 320 and a DCLK cycle of 4: (10 + 1032) * 4 = 4168.
+            float vsTimeFront = (10 + (22 + _shiftNumPerSubField + 2) * 3) * _dclkUnitCycle;                 // SHIFT_CODE_SUM + RF_CNT_SUM + RF_CNT_TMP_SUM 
             float vsTimeRear = 2 * _dclkUnitCycle;                                           // 建议值
 
             // The time left per scan is shared out over 16 physical channels of _dclkUnitCycle
@@ -628,7 +627,7 @@ namespace Chip_MBI5051B_ND_Pro.SupportFreqency2_1
             _receiverCard.ConstData.CapabilityParam.RefNumPerVs = (uint)GetRefNumPerVs(_receiverCard);
             _receiverCard.ConstData.CapabilityParam.TotalGclkUintCountPerScan = (uint)(ushort)GetTotalGclkUnitNumPerScan();
             _receiverCard.ConstData.CapabilityParam.BrightEfficiency = GetBrightEfficiency();
-            _receiverCard.ConstData.CapabilityParam.MaxGamma = (uint)((UIntOperation.GetBitsValue(_receiverCard.ConstData.ChipRegisterGroups[0].Red, 7, 7) == 1) ? 0xFFFF : 0xFFFC);
+            _receiverCard.ConstData.CapabilityParam.MaxGamma = (uint)((UIntOperation.GetBitsValue(_receiverCard.ConstData.ChipRegisterGroups[0].Red, 7, 7) == 1) ? 0xFFFC : 0xFFFF);
             _receiverCard.ConstData.CapabilityParam.GrayDepth = GetGrayDepth(_receiverCard);
             return true;
         }

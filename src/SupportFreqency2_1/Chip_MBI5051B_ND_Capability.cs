@@ -132,7 +132,7 @@ namespace Chip_MBI5051B_ND_Pro.SupportFreqency2_1
             PartNumPerRef_ItemSourse?.Clear();
 
             // 1,2,4
-            for (int i = 1; i <= 4; i++)
+            for (int i = 1; i <= 4; i *= 2)
             {
                 PartNumPerRef_ItemSourse.Add(i);
             }
