@@ -692,12 +692,13 @@ namespace Chip_MBI5051B_ND_Pro.ViewModel
                     ScanboardAddr = 0x010000B5,
                     DataThree = new [] { (byte)0x8D, (byte)0x0E, (byte)0x20, (byte)0x37, (byte)0xf7, data }
                 }, true);
-            // Only the first result's description appears in the message, even if a later send is
-            // the one that failed. After the message, execution continues to the read-back write.
+            // The message names the first failed send's description. After the message, execution
+            // continues to the read-back write.
             if (packageResult1 != PackageResult.Normal || packageResult2 != PackageResult.Normal || packageResult3 != PackageResult.Normal
                 || packageResult4 != PackageResult.Normal || packageResult5 != PackageResult.Normal || packageResult6 != PackageResult.Normal)
             {
-                Splasher.Status = LangStrResource.ModeBase.GetLangStrEx(string.Format("发送失败，{0}", packageResult1.Description()), "Device_SendFialPleaseLink");
+                PackageResult failResult = new[] { packageResult1, packageResult2, packageResult3, packageResult4, packageResult5, packageResult6 }.First(x => x != PackageResult.Normal);
+                Splasher.Status = LangStrResource.ModeBase.GetLangStrEx(string.Format("发送失败，{0}", failResult.Description()), "Device_SendFialPleaseLink");
                 Splasher.Show(typeof(WaitWindow), false, null);
                 Thread.Sleep(1000);
                 Splasher.Close();
@@ -744,6 +745,13 @@ namespace Chip_MBI5051B_ND_Pro.ViewModel
                     ScanboardAddr = 0x37205000,
                     DataThree = regBytes
                 }, true);
+            // A failed send, or an empty block when the register list is not three words, stops
+            // here with an error instead of configuring the bad points.
+            if (packageResult != PackageResult.Normal || regBytes.Length == 0)
+            {
+                NovaMessageBox.ShowError(LangStrResource.ModeBase.GetLangStrEx("去除坏点失败", "Chip_RemoveFail"));
+                return;
+            }
             // This is built after the block send above. GetBadPoint sets bit 15 of word 1 in
             // RegisterList, while the block bytes mask bit 15 with 0x7F.
             List<byte[]> regsBytesList = GetBadPoint();
