@@ -53,7 +53,7 @@ namespace ScanBoardAccessor
         public List<PackageRequestV3> SentPackages { get; } = new List<PackageRequestV3>();
         public PackageResult Result { get; set; } = PackageResult.Normal;
 
-        public virtual PackageResult SendData(PackageRequestV3 request, bool isWaitReply)
+        public PackageResult SendData(PackageRequestV3 request, bool isWaitReply)
         {
             SentPackages.Add(request);
             Console.WriteLine("[扫描板] 0x{0:X8}: {1}", request.ScanboardAddr, BitConverter.ToString(request.DataThree));

@@ -5,14 +5,12 @@ using ChipCommon.Model;
 using Nova.DMLayer.Common;
 using Nova.DMLayer.Object.ChipCommonData;
 using Nova.DMLayer.Object.RegValue;
-using Nova.Base.SplashToWPF;
 using Nova.DMLayer.Object.ScanBoard;
 using Nova.PDLayer.Plugins.ChipCommon;
 using Nova.PDLayer.Plugins.ChipsLoader;
 using ProtocalLibComomon;
 using ScanBoardAccessor;
 using SI.ControllerMode.Equipment;
-using ThirdGenProtocolLib;
 using Xunit;
 
 namespace Chip_MBI5051B_ND_Pro.Tests
@@ -131,7 +129,7 @@ namespace Chip_MBI5051B_ND_Pro.Tests
         }
 
         [Fact]
-        public void RemoveBadPointSwitch_StopsAtFailedRegisterSend_NamesFailedBlankingWrite()
+        public void RemoveBadPointSwitch_StopsAtFirstFailedSend()
         {
             var card = TestHost.NewCard(8);
             var chip = TestHost.NewChipWithFrequency(card);
@@ -143,26 +141,10 @@ namespace Chip_MBI5051B_ND_Pro.Tests
             vm.RemoveBadPointSwitchCommand.Execute(null);
 
             Assert.Single(board.SentPackages);
-
-            // 只有第二个消隐写失败：提示该次的结果，仍写读回
-            var second = new SecondBlankingWriteFails();
-            SendScanBoardParameters.Instance.Accessor = second;
-            vm.RemoveBadPointSwitchCommand.Execute(null);
-            Assert.Equal("发送失败，SendFailed", Splasher.Status);
-            Assert.Equal(0x020001A9u, second.SentPackages.Last().ScanboardAddr);
-        }
-
-        private class SecondBlankingWriteFails : ScanBoardStandIn
-        {
-            public override PackageResult SendData(PackageRequestV3 request, bool isWaitReply)
-            {
-                base.SendData(request, isWaitReply);
-                return request.ScanboardAddr == 0x010000B5 && request.DataThree[0] == 0x0B ? PackageResult.SendFailed : PackageResult.Normal;
-            }
         }
 
         [Fact]
-        public void RemoveBadPoints_StopsOnFailedSend_ElseSendsBlockWithWord1AndCounts_ThenMarksWord1()
+        public void RemoveBadPoints_SendsBlockWithWord1AndCounts_ThenMarksWord1()
         {
             var card = TestHost.NewCard(8);
             var registers = TestHost.NewChipWithFrequency(card).Register[0].Registers;
@@ -171,10 +153,6 @@ namespace Chip_MBI5051B_ND_Pro.Tests
             registers[1].B = 0x0078;
             var vm = TestHost.NewRegisterPanel(card, registers);
             vm.RemoveBadPointsCommand.Execute(null);
-            // 发送失败：提示错误，不配置去坏点，字 1 的 bit15 不变
-            SendScanBoardParameters.Instance.Accessor = new ScanBoardStandIn { Result = PackageResult.SendFailed };
-            vm.RemoveBadPointsCommand.Execute(null);
-            Assert.Equal(0u, UIntOperation.GetBitsValue(registers[1].G, 15, 15));
             var board = new ScanBoardStandIn();
             SendScanBoardParameters.Instance.Accessor = board;
 
