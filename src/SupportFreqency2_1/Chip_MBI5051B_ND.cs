@@ -47,7 +47,7 @@ namespace Chip_MBI5051B_ND_Pro.SupportFreqency2_1
         /// </summary>
         public override float VsFreqVersion
         {
-            get { return (float)2.1; }
+            get { return 2.1f; }
         }
 
         protected override void ClearCardParamReferences()
@@ -148,10 +148,10 @@ namespace Chip_MBI5051B_ND_Pro.SupportFreqency2_1
             // NOP_NUM_NORMAL_L最小值为3
             data[0x7b] = 0x03;
             // RF_T1_SFT_L  该值等于操作时钟SFT_CLK的周期数；
-            data[0x8c] = (byte)(7);
+            data[0x8c] = 7;
 
             //LE_LAT_P_AUTO_M1_L
-            data[0xe6] = 0x022;
+            data[0xe6] = 0x22;
             data[0xe7] = 0x00;
         }
 
@@ -285,13 +285,13 @@ namespace Chip_MBI5051B_ND_Pro.SupportFreqency2_1
             // During module filling, capabilities are computed at 20 Hz with GCLK unit 10. After
             // scan setting, 60 Hz, mode 8 and GCLK unit 20 are used instead.
             // UpdateScanParamBeforeReturnScanSetting restores the 20 Hz state.
-            capCalc.UpdateCapability<ModuleChipType>(_receiverCard, (float)20, false);
+            capCalc.UpdateCapability<ModuleChipType>(_receiverCard, 20f, false);
 
             // 根据实际扫描
             byte val = (byte)_receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;
             // The MUX code is the scan count minus one in Red bits 10..8. A ScanType of 0 wraps to
             // 0xFF through the byte cast, and only the low 3 bits of that fit the field.
-            WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.Red, 0, 10, 8, (uint)(byte)(val - 1));// MUX_CODE_DEC
+            WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.Red, 0, 10, 8, (byte)(val - 1));// MUX_CODE_DEC
             // These three bits are cleared here and set to 1 after scan setting, which changes the
             // FE and anti-moire states read by GetRefNumPerVs.
             WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.Red, 0, 6, 6, 0);
@@ -311,11 +311,11 @@ namespace Chip_MBI5051B_ND_Pro.SupportFreqency2_1
             _receiverCard.ConstData.CapabilityParam.GclkHigh = 10;
             // 频点能力值计算
             Chip_MBI5051B_ND_Caculator capCalc = new Chip_MBI5051B_ND_Caculator();
-            capCalc.UpdateCapability<bool>(_receiverCard, (float)60, false);
+            capCalc.UpdateCapability<bool>(_receiverCard, 60f, false);
 
             // 根据实际扫描
             byte val = (byte)_receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;
-            WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.Red, 0, 10, 8, (uint)(byte)(val - 1));
+            WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.Red, 0, 10, 8, (byte)(val - 1));
             WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.Red, 0, 6, 6, 1);
             WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.Red, 0, 7, 7, 1);
             WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.Red, 1, 10, 10, 1);
@@ -359,11 +359,11 @@ namespace Chip_MBI5051B_ND_Pro.SupportFreqency2_1
 
             // 频点能力值计算
             Chip_MBI5051B_ND_Caculator capCalc = new Chip_MBI5051B_ND_Caculator();
-            capCalc.UpdateCapability<bool>(receiverCard, (float)20, false);
+            capCalc.UpdateCapability<bool>(receiverCard, 20f, false);
 
             // 根据实际扫描
             byte val = (byte)receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;
-            WriteRegisterHelper.WriteReceiverRegister(receiverCard, RGBType.Red, 0, 10, 8, (uint)(byte)(val - 1));
+            WriteRegisterHelper.WriteReceiverRegister(receiverCard, RGBType.Red, 0, 10, 8, (byte)(val - 1));
         }
     }
 
@@ -434,8 +434,7 @@ namespace Chip_MBI5051B_ND_Pro.SupportFreqency2_1
             // The value scales with the GCLKs emitted per Vs period. Example: with 1024 GCLKs, 32
             // scans, 64 refreshes, a GCLK unit of 10, and 16.667 ms, 1024*32*64*8*10 / 16.667e6 ≈
             // 10.07. The product is taken in double, so large inputs cannot overflow it.
-            float value = (float)((double)_gclkNumPerScan * _scanCount * _refNumPerVs * 8 * _gclkUnitCycle / (_vsPeriod * Math.Pow(10, 6)));
-            return value;
+            return (float)((double)_gclkNumPerScan * _scanCount * _refNumPerVs * 8 * _gclkUnitCycle / (_vsPeriod * Math.Pow(10, 6)));
         }
 
 
@@ -530,7 +529,7 @@ namespace Chip_MBI5051B_ND_Pro.SupportFreqency2_1
             {
                 maxRef = 32; // FE增强32行
             }
-                 else
+            else
             {
                 maxRef = 64; // 防摩尔纹增强64行
             }
@@ -622,10 +621,10 @@ namespace Chip_MBI5051B_ND_Pro.SupportFreqency2_1
             // which divides by _refNumPerVs; before that call, _refNumPerVs still holds the value
             // that SetPreNumer copied from CapabilityParam.RefNumPerVs. The (ushort) casts keep
             // only the low 16 bits, so an out-of-range unit count wraps instead of failing.
-            _receiverCard.ConstData.CapabilityParam.TotalUnitCount = (uint)(ushort)GetTotalUnitNumPerSubfield();
+            _receiverCard.ConstData.CapabilityParam.TotalUnitCount = (ushort)GetTotalUnitNumPerSubfield();
             _receiverCard.ConstData.CapabilityParam.GclkCountPerScan = (uint)GetGclkUnitNumPerScan(_receiverCard);
             _receiverCard.ConstData.CapabilityParam.RefNumPerVs = (uint)GetRefNumPerVs(_receiverCard);
-            _receiverCard.ConstData.CapabilityParam.TotalGclkUintCountPerScan = (uint)(ushort)GetTotalGclkUnitNumPerScan();
+            _receiverCard.ConstData.CapabilityParam.TotalGclkUintCountPerScan = (ushort)GetTotalGclkUnitNumPerScan();
             _receiverCard.ConstData.CapabilityParam.BrightEfficiency = GetBrightEfficiency();
             _receiverCard.ConstData.CapabilityParam.MaxGamma = (uint)((UIntOperation.GetBitsValue(_receiverCard.ConstData.ChipRegisterGroups[0].Red, 7, 7) == 1) ? 0xFFFC : 0xFFFF);
             _receiverCard.ConstData.CapabilityParam.GrayDepth = GetGrayDepth(_receiverCard);
