@@ -26,7 +26,7 @@ using ChipCommon.ConstValues;
 namespace Chip_MBI5051B_ND_Pro.SupportFreqency2_1
 {
     [ChipChildAttribute("Chip_MBI5051B_ND_Pro.UC_MBI5051B_ND_Extend")]
-    public class Chip_MBI5051B_ND_Capability : Nova.PDLayer.Plugins.ChipCommon.Abstracts.Chip_CapabilityBaseV2_1
+    public class Chip_MBI5051B_ND_Capability : Chip_CapabilityBaseV2_1
     {
         private Chip_MBI5051B_ND chip = null;
         private readonly Chip_MBI5051B_ND_Caculator _caculator = new Chip_MBI5051B_ND_Caculator();
@@ -447,10 +447,10 @@ namespace Chip_MBI5051B_ND_Pro.SupportFreqency2_1
 
             var mutiplier = tmpGclkMutiplierMode <= 4 ? 0 : 1;
             var counter0ToCounter5 = items.Contains(tmpGclkMutiplierMode) ? 0 : 1;
-            var ClkEdge2 = (tmpGclkMutiplierMode %2 != 0) ? 0 : 1;
+            var clkEdge2 = (tmpGclkMutiplierMode %2 != 0) ? 0 : 1;
             SaveValueToReceiverCardAndRegisters(0, 7, 7, (byte)mutiplier);
             SaveValueToReceiverCardAndRegisters(0, 6, 6, (byte)counter0ToCounter5);
-            SaveValueToReceiverCardAndRegisters(1, 10, 10, (byte)ClkEdge2);
+            SaveValueToReceiverCardAndRegisters(1, 10, 10, (byte)clkEdge2);
         }
 
         /// <summary>
@@ -617,23 +617,23 @@ namespace Chip_MBI5051B_ND_Pro.SupportFreqency2_1
             }
         }
 
-        private void SaveValueToReceiverCardAndRegisters(int index, byte index1, byte index2, byte value)
+        private void SaveValueToReceiverCardAndRegisters(int index, byte startBit, byte endBit, byte value)
         {
             if (_receiverCard == null)
                 return;
 
             // The bit is written to the red, green and blue words so all three colour channels
             // stay identical.
-            _receiverCard.ConstData.ChipRegisterGroups[index].Red = _receiverCard.ConstData.ChipRegisterGroups[index].Red.SetBitsValue(index1, index2, value);
-            _receiverCard.ConstData.ChipRegisterGroups[index].Green = _receiverCard.ConstData.ChipRegisterGroups[index].Green.SetBitsValue(index1, index2, value);
-            _receiverCard.ConstData.ChipRegisterGroups[index].Blue = _receiverCard.ConstData.ChipRegisterGroups[index].Blue.SetBitsValue(index1, index2, value);
+            _receiverCard.ConstData.ChipRegisterGroups[index].Red = _receiverCard.ConstData.ChipRegisterGroups[index].Red.SetBitsValue(startBit, endBit, value);
+            _receiverCard.ConstData.ChipRegisterGroups[index].Green = _receiverCard.ConstData.ChipRegisterGroups[index].Green.SetBitsValue(startBit, endBit, value);
+            _receiverCard.ConstData.ChipRegisterGroups[index].Blue = _receiverCard.ConstData.ChipRegisterGroups[index].Blue.SetBitsValue(startBit, endBit, value);
             // The value is written at the given index, but the guard only checks that the list is
             // non-empty, so the index must also exist in Registers.
             if (Registers != null && Registers.Count > 0)
             {
-                Registers[index].R = Registers[index].R.SetBitsValue(index1, index2, value);
-                Registers[index].G = Registers[index].G.SetBitsValue(index1, index2, value);
-                Registers[index].B = Registers[index].B.SetBitsValue(index1, index2, value);
+                Registers[index].R = Registers[index].R.SetBitsValue(startBit, endBit, value);
+                Registers[index].G = Registers[index].G.SetBitsValue(startBit, endBit, value);
+                Registers[index].B = Registers[index].B.SetBitsValue(startBit, endBit, value);
             }
         }
         #endregion
@@ -644,22 +644,21 @@ namespace Chip_MBI5051B_ND_Pro.SupportFreqency2_1
             base.SetControlRed();
 
             //灰度等级
-            var _GrayDepth = ExpandHelper.FindFrequencyControl(nameof(GrayDepth), FreqyencyGroupEnum.HIGH) as NovaTextBlock;
+            var grayDepthControl = ExpandHelper.FindFrequencyControl(nameof(GrayDepth), FreqyencyGroupEnum.HIGH) as NovaTextBlock;
             // The gray depth label is marked red above 16 bits.
-            if (_GrayDepth != null)
-                _GrayDepth.IsError = GrayDepth > 16;
+            if (grayDepthControl != null)
+                grayDepthControl.IsError = GrayDepth > 16;
 
             //GCLK时钟
-            var _GclkClock = ExpandHelper.FindFrequencyControl(nameof(GclkClock), FreqyencyGroupEnum.HIGH) as NovaComboBox;
-            if (_GclkClock != null)
-                _GclkClock.IsError = _receiverCard.ConstData.CapabilityParam.TotalGclkUintCountPerScan < _receiverCard.ConstData.CapabilityParam.GclkCountPerScan;
+            var gclkClockControl = ExpandHelper.FindFrequencyControl(nameof(GclkClock), FreqyencyGroupEnum.HIGH) as NovaComboBox;
+            if (gclkClockControl != null)
+                gclkClockControl.IsError = _receiverCard.ConstData.CapabilityParam.TotalGclkUintCountPerScan < _receiverCard.ConstData.CapabilityParam.GclkCountPerScan;
         }
 
         public override void SetControlStatus()
         {
             // Highlighting is skipped while a send is in progress.
-            var result = CommonConstValue.Instance.IsSending;
-            if (result)
+            if (CommonConstValue.Instance.IsSending)
                 return;
             SetControlRed();
         }
