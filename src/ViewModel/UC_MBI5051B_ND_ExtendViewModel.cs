@@ -627,12 +627,12 @@ namespace Chip_MBI5051B_ND_Pro.ViewModel
             for(int i = 0; i < registerList.Count; i++)
             {
                 List<Register> registers = registerList[i].Registers;
-                byte[] dataTreeBytes = ChipRegisterHelper.GetSpecialGroupBytes(registers);
+                byte[] dataThreeBytes = ChipRegisterHelper.GetSpecialGroupBytes(registers);
                 packageResult = ScanBoardAccessor.SendScanBoardParameters.Instance.Accessor.SendData(
                 new PackageRequestV3
                 {
                     ScanboardAddr = (uint)(0x37000400 + i * 8192),
-                    DataThree = dataTreeBytes
+                    DataThree = dataThreeBytes
                 }, true);
                 if (packageResult != PackageResult.Normal)
                 {
@@ -659,38 +659,38 @@ namespace Chip_MBI5051B_ND_Pro.ViewModel
                 new PackageRequestV3
                 {
                     ScanboardAddr = 0x010000B5,
-                    DataThree = new [] { (byte)0x09, (byte)0x00, (byte)0x00, (byte)0x1B, (byte)0xf7, data }
+                    DataThree = new byte[] { 0x09, 0x00, 0x00, 0x1B, 0xf7, data }
                 }, true);
             PackageResult packageResult2 = ScanBoardAccessor.SendScanBoardParameters.Instance.Accessor.SendData(
                 new PackageRequestV3
                 {
                     ScanboardAddr = 0x010000B5,
-                    DataThree = new [] { (byte)0x0B, (byte)0x00, (byte)0x00, (byte)0x1B, (byte)0xf7, data }
+                    DataThree = new byte[] { 0x0B, 0x00, 0x00, 0x1B, 0xf7, data }
                 }, true);
             PackageResult packageResult3 = ScanBoardAccessor.SendScanBoardParameters.Instance.Accessor.SendData(
                 new PackageRequestV3
                 {
                     ScanboardAddr = 0x010000B5,
-                    DataThree = new [] { (byte)0x0D, (byte)0x00, (byte)0x00, (byte)0x1B, (byte)0xf7, data }
+                    DataThree = new byte[] { 0x0D, 0x00, 0x00, 0x1B, 0xf7, data }
                 }, true);
             //失灵灯消隐选择寄存器0x37 Data[247]
             PackageResult packageResult4 = ScanBoardAccessor.SendScanBoardParameters.Instance.Accessor.SendData(
                 new PackageRequestV3
                 {
                     ScanboardAddr = 0x010000B5,
-                    DataThree = new [] { (byte)0x89, (byte)0x0E, (byte)0x20, (byte)0x37, (byte)0xf7, data }
+                    DataThree = new byte[] { 0x89, 0x0E, 0x20, 0x37, 0xf7, data }
                 }, true);
             PackageResult packageResult5 = ScanBoardAccessor.SendScanBoardParameters.Instance.Accessor.SendData(
                 new PackageRequestV3
                 {
                     ScanboardAddr = 0x010000B5,
-                    DataThree = new [] { (byte)0x8B, (byte)0x0E, (byte)0x20, (byte)0x37, (byte)0xf7, data }
+                    DataThree = new byte[] { 0x8B, 0x0E, 0x20, 0x37, 0xf7, data }
                 }, true);
             PackageResult packageResult6 = ScanBoardAccessor.SendScanBoardParameters.Instance.Accessor.SendData(
                 new PackageRequestV3
                 {
                     ScanboardAddr = 0x010000B5,
-                    DataThree = new [] { (byte)0x8D, (byte)0x0E, (byte)0x20, (byte)0x37, (byte)0xf7, data }
+                    DataThree = new byte[] { 0x8D, 0x0E, 0x20, 0x37, 0xf7, data }
                 }, true);
             // The message names the first failed send's description. After the message, execution
             // continues to the read-back write.
@@ -916,8 +916,7 @@ namespace Chip_MBI5051B_ND_Pro.ViewModel
             // bit 15 set and word 1 = 0x2010 gives 0x08 | 6 = 14, which is shown as "8".
             value = (byte)((value & 0x08) | GetEliminateAfterLow(data));
 
-            KeyAndValue kvrEliminateAfterLow = new KeyAndValue { Value = value };
-            var rEliminateAfterLow = REliminateAfterLowCollection.FirstOrDefault(x => (byte)x.Value == (byte)kvrEliminateAfterLow.Value);
+            var rEliminateAfterLow = REliminateAfterLowCollection.FirstOrDefault(x => (byte)x.Value == value);
             if (rEliminateAfterLow != null)
             {
                 _rEliminateAfterLow = rEliminateAfterLow;
@@ -930,8 +929,7 @@ namespace Chip_MBI5051B_ND_Pro.ViewModel
             data = (ushort)registers[1].G;
             value = (byte)((value & 0x08) | GetEliminateAfterLow(data));
 
-            KeyAndValue kvgEliminateAfterLow = new KeyAndValue { Value = value };
-            var gEliminateAfterLow = GEliminateAfterLowCollection.FirstOrDefault(x => (byte)x.Value == (byte)kvgEliminateAfterLow.Value);
+            var gEliminateAfterLow = GEliminateAfterLowCollection.FirstOrDefault(x => (byte)x.Value == value);
             if (gEliminateAfterLow != null)
             {
                 _gEliminateAfterLow = gEliminateAfterLow;
@@ -944,8 +942,7 @@ namespace Chip_MBI5051B_ND_Pro.ViewModel
             data = (ushort)registers[1].B;
             value = (byte)((value & 0x08) | GetEliminateAfterLow(data));
 
-            KeyAndValue kvbEliminateAfterLow = new KeyAndValue { Value = value };
-            var bEliminateAfterLow = BEliminateAfterLowCollection.FirstOrDefault(x => (byte)x.Value == (byte)kvbEliminateAfterLow.Value);
+            var bEliminateAfterLow = BEliminateAfterLowCollection.FirstOrDefault(x => (byte)x.Value == value);
             if (bEliminateAfterLow != null)
             {
                 _bEliminateAfterLow = bEliminateAfterLow;
@@ -989,14 +986,13 @@ namespace Chip_MBI5051B_ND_Pro.ViewModel
         {
             // Values above 7 set bit 15 of word 0. This is the inverse of the 0x8000 >> 12 step in
             // UpdateEliminateAfterLow.
-            byte valueType = ((byte)eliminateAfterLow.Value) > 7 ? (byte)(1) : (byte)(0);
             var x = new UCPropertyNotifyModel
             {
                 Index = 0,
                 RGBType = rgbType,
                 StartBitIndex = 15,
                 EndBitIndex = 15,
-                Value = valueType
+                Value = (byte)eliminateAfterLow.Value > 7 ? 1 : 0
             };
             UCPropertyNotify?.Invoke(new List<UCPropertyNotifyModel> { x });
 
@@ -1056,8 +1052,7 @@ namespace Chip_MBI5051B_ND_Pro.ViewModel
         {
             //获取红色消影时间属性值
             byte value = (byte)UIntOperation.GetBitsValue(registers[1].R, 3, 1);
-            KeyAndValue kvrFirstSweepElimination = new KeyAndValue { Value = value };
-            var rFirstSweepElimination = RFirstSweepEliminationCollection.FirstOrDefault(x => (byte)x.Value == (byte)kvrFirstSweepElimination.Value);
+            var rFirstSweepElimination = RFirstSweepEliminationCollection.FirstOrDefault(x => (byte)x.Value == value);
             if (rFirstSweepElimination != null)
             {
                 _rFirstSweepElimination = rFirstSweepElimination;
@@ -1066,8 +1061,7 @@ namespace Chip_MBI5051B_ND_Pro.ViewModel
 
             //获取绿色消影时间属性值
             value = (byte)UIntOperation.GetBitsValue(registers[1].G, 3, 1);
-            KeyAndValue kvgFirstSweepElimination = new KeyAndValue { Value = value };
-            var gFirstSweepElimination = GFirstSweepEliminationCollection.FirstOrDefault(x => (byte)x.Value == (byte)kvgFirstSweepElimination.Value);
+            var gFirstSweepElimination = GFirstSweepEliminationCollection.FirstOrDefault(x => (byte)x.Value == value);
             if (gFirstSweepElimination != null)
             {
                 _gFirstSweepElimination = gFirstSweepElimination;
@@ -1077,8 +1071,7 @@ namespace Chip_MBI5051B_ND_Pro.ViewModel
             //获取蓝色消影时间属性值
             value = (byte)UIntOperation.GetBitsValue(registers[1].B, 3, 1);
 
-            KeyAndValue kvbFirstSweepElimination = new KeyAndValue { Value = value };
-            var bFirstSweepElimination = BFirstSweepEliminationCollection.FirstOrDefault(x => (byte)x.Value == (byte)kvbFirstSweepElimination.Value);
+            var bFirstSweepElimination = BFirstSweepEliminationCollection.FirstOrDefault(x => (byte)x.Value == value);
             if (bFirstSweepElimination != null)
             {
                 _bFirstSweepElimination = bFirstSweepElimination;
@@ -1170,11 +1163,11 @@ namespace Chip_MBI5051B_ND_Pro.ViewModel
             // Register.Index is 1-based; 0 selects the current-gain word, 1 the word with
             // failure-LED blanking and ghosting time, and 2 the grayscale-uniformity word. Other
             // indices only trigger the real-time send below.
-            int Index = register.Index - 1;
+            int index = register.Index - 1;
 
             //先更新分光FlowData2的数据EliminateAfterLow，再更新分光FlowData1的数据，否则EliminateAfterLow获得的数值不正确
             UpdateEliminateAfterLow(_registerList);
-            switch (Index)
+            switch (index)
             {
                 case 0://更新FlowData1
                         //更新红色电流增益属性值
@@ -1186,13 +1179,13 @@ namespace Chip_MBI5051B_ND_Pro.ViewModel
                     break;
                 case 1://更新FlowData2
 
-                    FailureLEDEliminationEn = (byte)UIntOperation.GetBitsValue(register.R, 11, 11) > 0 ? true : false;
+                    FailureLEDEliminationEn = UIntOperation.GetBitsValue(register.R, 11, 11) > 0;
 
                     // If the 3-bit field is not in the collection, FirstOrDefault returns null and
                     // the setter ignores it, so the previous selection stays.
-                    RFirstSweepElimination = RFirstSweepEliminationCollection.FirstOrDefault(x => (byte)x.Value == (byte)UIntOperation.GetBitsValue(register.R, 3, 1)); ;
-                    GFirstSweepElimination = GFirstSweepEliminationCollection.FirstOrDefault(x => (byte)x.Value == (byte)UIntOperation.GetBitsValue(register.G, 3, 1)); ;
-                    BFirstSweepElimination = BFirstSweepEliminationCollection.FirstOrDefault(x => (byte)x.Value == (byte)UIntOperation.GetBitsValue(register.B, 3, 1)); ;
+                    RFirstSweepElimination = RFirstSweepEliminationCollection.FirstOrDefault(x => (byte)x.Value == (byte)UIntOperation.GetBitsValue(register.R, 3, 1));
+                    GFirstSweepElimination = GFirstSweepEliminationCollection.FirstOrDefault(x => (byte)x.Value == (byte)UIntOperation.GetBitsValue(register.G, 3, 1));
+                    BFirstSweepElimination = BFirstSweepEliminationCollection.FirstOrDefault(x => (byte)x.Value == (byte)UIntOperation.GetBitsValue(register.B, 3, 1));
                     // Failure-LED blanking is mirrored into every linked register view, so all
                     // views show the same value. Each DataContext must be this view model type or
                     // the cast throws.
@@ -1208,11 +1201,11 @@ namespace Chip_MBI5051B_ND_Pro.ViewModel
                     break;
                 case 2://更新FlowData4
                        //更新红色灰度均匀性使能属性值
-                    RGrayscaleUniformitySettingEn = (byte)UIntOperation.GetBitsValue(register.R, 10, 10) == 0 ? true : false;
+                    RGrayscaleUniformitySettingEn = UIntOperation.GetBitsValue(register.R, 10, 10) == 0;
                     //更新绿色灰度均匀性使能属性值
-                    GGrayscaleUniformitySettingEn = (byte)UIntOperation.GetBitsValue(register.G, 10, 10) == 0 ? true : false;
+                    GGrayscaleUniformitySettingEn = UIntOperation.GetBitsValue(register.G, 10, 10) == 0;
                     //更新蓝色灰度均匀性使能属性值
-                    BGrayscaleUniformitySettingEn = (byte)UIntOperation.GetBitsValue(register.B, 10, 10) == 0 ? true : false;
+                    BGrayscaleUniformitySettingEn = UIntOperation.GetBitsValue(register.B, 10, 10) == 0;
                     
                     break;
                 default: break;
@@ -1278,9 +1271,9 @@ namespace Chip_MBI5051B_ND_Pro.ViewModel
             // These three bits are saved before defaults overwrite the registers, then restored on
             // the receiver card afterwards. The bits are word 0 red bit 7, word 0 green bit 6, and
             // word 1 red bit 10.
-            int oldValue1 = (int)UIntOperation.GetBitsValue(_recieverConstData.ChipRegisterGroups[0].Red, 7, 7);
-            int oldValue2 = (int)UIntOperation.GetBitsValue(_recieverConstData.ChipRegisterGroups[0].Green, 6, 6);
-            int oldValue3 = (int)UIntOperation.GetBitsValue(_recieverConstData.ChipRegisterGroups[1].Red, 10, 10);
+            uint oldMutiplier = UIntOperation.GetBitsValue(_recieverConstData.ChipRegisterGroups[0].Red, 7, 7);
+            uint oldCounter0ToCounter5 = UIntOperation.GetBitsValue(_recieverConstData.ChipRegisterGroups[0].Green, 6, 6);
+            uint oldClkEdge2 = UIntOperation.GetBitsValue(_recieverConstData.ChipRegisterGroups[1].Red, 10, 10);
             var groups = constData.ConstData.ChipRegisterGroups;
             // Only the overlap of the two lists is copied, so extra words on either side keep
             // their current values.
@@ -1294,9 +1287,9 @@ namespace Chip_MBI5051B_ND_Pro.ViewModel
                 registers[i].V = groups[i].VRed;
             }
 
-            WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.Mon, 0, 7, 7, (uint)oldValue1);
-            WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.Mon, 0, 6, 6, (uint)oldValue2);
-            WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.Mon, 1, 10, 10, (uint)oldValue3);
+            WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.Mon, 0, 7, 7, oldMutiplier);
+            WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.Mon, 0, 6, 6, oldCounter0ToCounter5);
+            WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.Mon, 1, 10, 10, oldClkEdge2);
             // This refreshes the bound properties from the default words. When real-time sending
             // is active it also sends them.
             SetAllRegisterToNormalMode(registers);
